@@ -84,25 +84,23 @@ namespace Crestron.Logos.SplusObjects
             target.UpdateValue(string.Format(CultureInfo.InvariantCulture, format, args));
         }
 
+        // The pending waits are read and changed only by code that already holds Sync.
+
         /// <summary>Calls the callback with its Wait after the given hundredths of a second.</summary>
         protected void CreateWait(string name, int hundredths, WaitFunction callback)
         {
-            lock (Sync)
-                waits.Add(new Wait(this, hundredths, callback));
+            waits.Add(new Wait(this, hundredths, callback));
         }
 
         protected void CancelAllWait()
         {
-            lock (Sync)
-            {
-                foreach (Wait wait in waits)
-                    wait.Timer.Dispose();
-                waits.Clear();
-            }
+            foreach (Wait wait in waits)
+                wait.Timer.Dispose();
+            waits.Clear();
         }
 
         internal bool IsPending(Wait wait) { return waits.Contains(wait); }
-        internal void Remove(Wait wait) { lock (Sync) waits.Remove(wait); }
+        internal void Remove(Wait wait) { waits.Remove(wait); }
     }
 
     public class Wait
